@@ -119,16 +119,14 @@ namespace FaithCMSControls
             }
             set 
             {
-                foreach (ListItem choicePresent in destList.Items)
+                ListItem choicePresent = destList.Items.FindByValue(value);
+                if (choicePresent != null)
                 {
-                    if (destList.Items.Contains(choicePresent))
-                    {
-                        destList.SelectedValue = choicePresent.ToString();
-                    }
-                    else
-                    {
-                        System.Console.WriteLine("This value is not in the list.");
-                    }
+                    destList.SelectedValue = choicePresent.Value;
+                }
+                else
+                {
+                    System.Console.WriteLine("This value is not in the list.");
                 }
             }
         }
@@ -157,12 +155,13 @@ namespace FaithCMSControls
             targetLocations.Add("Admin/AdminPage.aspx");
             targetLocations.Add("Admin/AdminNews.aspx");
             targetLocations.Add("Admin/AdminImages.aspx");
-            targetLocations.Add("Admin/AdminVideo.aspx");
             targetLocations.Add("Admin/AdminAudio.aspx");
+            targetLocations.Add("Admin/AdminVideo.aspx");
 
             for (int i = 0; i < destList.Items.Count; ++i)
             {  
                 dictionaryDestinations.Add(destList.Items[i].Text, targetLocations[i]);
+                destList.Items[i].Value = targetLocations[i];
             }
             Destination = dictionaryDestinations["Admin Dashboard"];
         }
@@ -249,7 +248,7 @@ namespace FaithCMSControls
         /// <param name="e"></param>
         private void OnIndexChanged(object sender, EventArgs e)
         {
-            string chosenDestination = destList.SelectedValue;
+            string chosenDestination = destList.SelectedItem.Text;
             switch (chosenDestination)
             {
                 case "Admin Dashboard":
