@@ -177,9 +177,9 @@ namespace FaithCMSControls
         {
             if (!(Destination == null && Destination == "No Destination"))
             {
-                HttpContext.Current.Response.Redirect(Destination);
+                HttpContext.Current.Response.Redirect(Destination, false);
             }
-            UserAuthenticated(o, e);
+            UserAuthenticated?.Invoke(o, e);
         }
         
         // Mixing in controls in code, NOT HTML markup.
