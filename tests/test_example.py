@@ -84,7 +84,8 @@ def main():
                 if request("/Login.aspx")[0] == 200:
                     break
             except OSError:
-                time.sleep(1)
+                pass
+            time.sleep(1)
         for name, test in sorted(globals().items()):
             if name.startswith("test_"):
                 try:
