@@ -175,7 +175,7 @@ namespace FaithCMSControls
         /// <param name="e"></param>
         public void OnAuthenticated(object o, EventArgs e)
         {
-            if (!(Destination == null && Destination == "No Destination"))
+            if (!(Destination == null || Destination == "No Destination"))
             {
                 HttpContext.Current.Response.Redirect(Destination, false);
             }
